@@ -135,7 +135,7 @@ public class GameManager : MonoBehaviour
         // Skipped once a continue video has been watched this run.
         if (!videoAdWatched)
         {
-            UnityAdsInitializer.instance.ShowNormalVideoAd();
+            AdManager.instance.ShowInterstitialAd();
         }
 
         // The high score is written only when it is beaten.
@@ -151,7 +151,7 @@ public class GameManager : MonoBehaviour
     {
         // The countdown is killed so it cannot open the game over panel while the video plays.
         contLerpImage.DOKill();
-        UnityAdsInitializer.instance.ShowRewardedVideoAd(1);
+        AdManager.instance.ShowVideoAd(1);
     }
 
     public void ContToPlay()

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using UnityEngine.Advertisements;
 using System;
 using UnityEngine.SceneManagement;
 using Facebook.Unity;
@@ -363,7 +362,7 @@ public class MainSceneManager : MonoBehaviour
 
     public void OnDailyBonusButtonClicked()
     {
-        UnityAdsInitializer.instance.ShowRewardedVideoAd(0);
+        AdManager.instance.ShowVideoAd(0);
     }
 
     public void GetTheDailyBonus()
