@@ -72,6 +72,12 @@ public class AdManager : MonoBehaviour
         string adUnitId = "YOUR_REWARDED_VIDEO_AD_UNIT_ID";
 
         rewardBasedVideo = RewardBasedVideoAd.Instance;
+        if (!rewardBasedEventHandlersSet)
+        {
+            rewardBasedVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
+            rewardBasedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
+            rewardBasedEventHandlersSet = true;
+        }
         AdRequest request = new AdRequest.Builder().Build();
 
         rewardBasedVideo.LoadAd(request, adUnitId);

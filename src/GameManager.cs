@@ -75,7 +75,7 @@ public class GameManager : MonoBehaviour
         coin.transform.DOMove(coinLerpTransform.position, 1);
         coin.transform.DOScale(coinLerpTransform.lossyScale, 1).OnComplete(()=> 
         {      
-            ObstacleSpawner.instance.ReParentObstacle(gameObject.transform.parent.parent.gameObject);
+            ObstacleSpawner.instance.ReParentObstacle(coin);
         });
     }
 
@@ -171,6 +171,7 @@ public class GameManager : MonoBehaviour
         }
         // Limits the continue offer to one per run.
         videoAdWatched = true;
+        gameOver = false;
         Time.timeScale = 1;
     }
 

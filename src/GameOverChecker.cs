@@ -9,6 +9,7 @@ public class GameOverChecker : MonoBehaviour
     {
         if (coll.gameObject.GetComponent<Obstacle>())
         {
+            coll.gameObject.GetComponent<Obstacle>().gameManager.GameOver();
         }
     }
 }
