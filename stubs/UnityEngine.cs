@@ -153,7 +153,8 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
 
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Active<T>();
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object =>
+            includeInactive ? Engine.objects.SelectMany(o => o.components.OfType<T>()).ToArray() : Engine.Active<T>();
     }
 
     public class GameObject : Object
