@@ -18,7 +18,12 @@ public class GameTests
     {
         Engine.Reset();
         UnityEngine.Random.InitState(7);
-        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "prefs.txt");
+        string folder = Path.Combine(Path.GetTempPath(), "ball-game-tests");
+        if (Directory.Exists(folder))
+        {
+            Directory.Delete(folder, true);
+        }
+        PlayerPrefs.path = Path.Combine(folder, "prefs.txt");
         Screen.width = 1080;
         Screen.height = 1920;
         FB.shareAnswer = null;
