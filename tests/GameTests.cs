@@ -38,6 +38,14 @@ public class GameTests
         Host.Start();
     }
 
+    /// <summary>A new run of the game, on the PlayerPrefs read back from their file.</summary>
+    static void NextRun()
+    {
+        Engine.Reset();
+        PlayerPrefs.path = PlayerPrefs.path;
+        Host.Start();
+    }
+
     static void Do(params string[] lines) => lines.ToList().ForEach(Host.Do);
     static string Read(string name) => GameObject.Find(name)?.GetComponent<Text>().text;
     static bool Shown(string name) => GameObject.Find(name) != null;
@@ -69,7 +77,7 @@ public class GameTests
         Open(("coinCount", 850), ("ballLevel", 8));
         Do("UpgradeBallDamage");
         Assert.Equal(new[] { "450", "9", "10", "450" }, new[] { "Coins", "BallLevel", "NextBallLevel", "BallLevelCost" }.Select(Read));
-        PlayerPrefs.path = PlayerPrefs.path;
+        PlayerPrefs.path = PlayerPrefs.path; // read back from the file
         Assert.Equal((450, 9), (PlayerPrefs.GetInt("coinCount"), PlayerPrefs.GetInt("ballLevel")));
         Do("UpgradeBallDamage");
         Assert.Equal("0", Read("Coins"));
@@ -159,9 +167,7 @@ public class GameTests
         Assert.Equal("200", Read("Coins"));
         Assert.False(Shown("Share"));
         Do("escape");
-        Engine.Reset();
-        PlayerPrefs.path = PlayerPrefs.path;
-        Host.Start();
+        NextRun();
         Assert.Equal("200", Read("Coins"));
         Assert.False(Shown("Share"));
     }
@@ -319,9 +325,7 @@ public class GameTests
         Assert.Equal(("5", "9"), (Read("Coins"), Read("HighScore")));
         Do("escape");
         Assert.True(Engine.quit);
-        Engine.Reset();
-        PlayerPrefs.path = PlayerPrefs.path;
-        Host.Start();
+        NextRun();
         Assert.Equal(("5", "9"), (Read("Coins"), Read("HighScore")));
     }
 }
