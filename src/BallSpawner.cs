@@ -85,7 +85,7 @@ public class BallSpawner : MonoBehaviour
     /// <summary>
     /// Returns a ball to the pool. Sleep clears its motion before the next AddForce.
     /// </summary>
-    public void RepParentBall(GameObject ball)
+    public void ReParentBall(GameObject ball)
     {
         ball.SetActive(false);
         ball.GetComponent<Rigidbody2D>().Sleep();

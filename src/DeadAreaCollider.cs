@@ -9,6 +9,6 @@ public class DeadAreaCollider : MonoBehaviour
 	/// </summary>
 	public void OnCollisionEnter2D(Collision2D coll)
     {
-        ballSpawner.RepParentBall(coll.gameObject);
+        ballSpawner.ReParentBall(coll.gameObject);
     }
 }
