@@ -110,9 +110,9 @@ public class AdManager : MonoBehaviour
             {
                 // Without the main scene managers, the 20 coins go straight into the saved count,
                 // the same amount GetTheDailyBonus grants.
-                int test = PlayerPrefs.GetInt("coinCount");
-                test += 20;
-                PlayerPrefs.SetInt("coinCount", test);
+                int coinCount = PlayerPrefs.GetInt("coinCount");
+                coinCount += 20;
+                PlayerPrefs.SetInt("coinCount", coinCount);
             }
 
         }

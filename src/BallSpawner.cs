@@ -16,7 +16,7 @@ public class BallSpawner : MonoBehaviour
     float timer;
 
     public static float ballDamage;
-    int t;
+    int ballCount;
 
     int ballIndex;
     public SpriteRenderer[] ballSprites;
@@ -27,7 +27,7 @@ public class BallSpawner : MonoBehaviour
         int level = PlayerPrefs.GetInt("ballLevel", 1);
         // Damage per hit equals the upgrade level, which is 1 by default.
         ballDamage = level;
-        t = balls.transform.childCount;
+        ballCount = balls.transform.childCount;
 
         Debug.Log("ball damage: " + ballDamage);
 
@@ -66,7 +66,7 @@ public class BallSpawner : MonoBehaviour
         {
             GameObject b = Instantiate(prefabBall, balls.transform);
             b.SetActive(false);
-            t++;
+            ballCount++;
         }
 
         GameObject ball = balls.transform.GetChild(0).gameObject;

@@ -37,11 +37,11 @@ public class ObstacleSpawner : MonoBehaviour
     public List<GameObject> activeObstacles;
     private void Awake()
     {
-        int val = PlayerPrefs.GetInt("ballLevel", 1);
+        int ballLevel = PlayerPrefs.GetInt("ballLevel", 1);
         instance = this;
         minHP = 10f;
         // With a ballLevel of 3, maxHP starts at 105.
-        maxHP = 35f * val;
+        maxHP = 35f * ballLevel;
         limitHP = 999999f;
         activeObstacles = new List<GameObject>();
     }
