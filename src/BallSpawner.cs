@@ -24,9 +24,8 @@ public class BallSpawner : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        int level = PlayerPrefs.GetInt("ballLevel", 1);
         // Damage per hit equals the upgrade level, which is 1 by default.
-        ballDamage = level;
+        ballDamage = PlayerPrefs.GetInt("ballLevel", 1);
         ballCount = balls.transform.childCount;
 
         Debug.Log("ball damage: " + ballDamage);
@@ -35,8 +34,7 @@ public class BallSpawner : MonoBehaviour
         // Interval between balls is level / 100 seconds: default 10 gives 0.1 s, level 2 gives
         // 0.02 s.
         int speedLevel = PlayerPrefs.GetInt("fireSpeed", 10);
-        float speed = speedLevel / 100f;
-        spawnDuration = speed;
+        spawnDuration = speedLevel / 100f;
 
         Debug.Log("spawn duration: " + spawnDuration);
 

@@ -77,9 +77,7 @@ public class MainSceneManager : MonoBehaviour
 
         currentBallLevelText.text = ballLevel.ToString();
         // Shown in tenths: level 10 reads "1", level 7 reads "0.7".
-        float firelevelFloat = fireSpeedLevel / 10f;
-        string firelevelText = firelevelFloat.ToString();
-        currentFireSpeedLevelText.text = firelevelText;
+        currentFireSpeedLevelText.text = (fireSpeedLevel / 10f).ToString();
 
 
         // At the limit the button hides and no cost is computed.
@@ -108,9 +106,7 @@ public class MainSceneManager : MonoBehaviour
             costTextFireSpeedLevel.text = costOfNewLevelForFireSpeed.ToString();
 
             // The next level is one lower: 10 shows "0.9".
-            int fireNextFloat = fireSpeedLevel - 1;
-            float fireTextFloat = fireNextFloat / 10f;
-            nextFireSpeedLevelText.text = fireTextFloat.ToString();
+            nextFireSpeedLevelText.text = ((fireSpeedLevel - 1) / 10f).ToString();
         }
 
 
@@ -299,9 +295,7 @@ public class MainSceneManager : MonoBehaviour
 
 
 
-            float firelevelFloat = fireSpeedLevel / 10f;
-            string firelevelText = firelevelFloat.ToString();
-            currentFireSpeedLevelText.text = firelevelText;
+            currentFireSpeedLevelText.text = (fireSpeedLevel / 10f).ToString();
 
             if (fireSpeedLevel == fireSpeedLimit)
             {
@@ -312,8 +306,7 @@ public class MainSceneManager : MonoBehaviour
                 costOfNewLevelForFireSpeed = fireSpeedLevel * 50;
                 costTextFireSpeedLevel.text = costOfNewLevelForFireSpeed.ToString();
 
-                float firenextFlt = (fireSpeedLevel-1) / 10f;
-                nextFireSpeedLevelText.text = firenextFlt.ToString();
+                nextFireSpeedLevelText.text = ((fireSpeedLevel - 1) / 10f).ToString();
             }
             
             PlayerPrefs.Save();

@@ -103,7 +103,7 @@ public class ObstacleSpawner : MonoBehaviour
             obstacleToSpawn.transform.localScale = Vector3.one;
             // A pooled star still spins from its last spawn, so that loop is killed first.
             obstacleToSpawn.transform.GetChild(0).GetChild(1).DOKill();
-            obstacleToSpawn.gameObject.transform.GetChild(0).GetChild(1).DORotate(Vector3.forward, 0.1f).SetLoops(-1, LoopType.Incremental);
+            obstacleToSpawn.transform.GetChild(0).GetChild(1).DORotate(Vector3.forward, 0.1f).SetLoops(-1, LoopType.Incremental);
             obstacleToSpawn.transform.GetChild(0).GetChild(1).GetComponent<Star>().hp = randomHP;
             obstacleToSpawn.transform.GetChild(0).GetChild(1).GetComponent<Star>().text.text = ((int)randomHP).ToString();
             obstacleToSpawn.transform.GetChild(0).GetChild(1).GetComponent<Star>().gameManager = gameManager;
